@@ -2,7 +2,7 @@ using System;
 
 namespace MWPHeaderParser
 {
-    class WebContacts
+    public class WebContacts
     {
         public static String token = "";
 

@@ -12,7 +12,7 @@ using Newtonsoft.Json.Linq;
 
 namespace MWPHeaderParser
 {
-    class yahoooauth2
+    public class yahoooauth2
     {
 
         private static string y_client_id = "YOUR_YAHOO_CLIENT_ID";
