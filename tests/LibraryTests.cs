@@ -15,12 +15,26 @@ using Xunit;
 
 namespace Tests
 {
+    static class TestFolder
+    {
+        public static readonly String Root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+
+        static TestFolder()
+        {
+            // Mono's ApplicationData follows XDG_CONFIG_HOME: keep out of the user's real data folder
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "config"));
+        }
+
+        public static void Use()
+        {
+        }
+    }
+
     public class LibraryTests
     {
         static LibraryTests()
         {
-            // Mono's ApplicationData follows XDG_CONFIG_HOME: keep out of the user's real data folder
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()));
+            TestFolder.Use();
             Directory.CreateDirectory(yahoooauth2.getCacheDirectory());
         }
 
