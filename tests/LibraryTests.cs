@@ -203,6 +203,14 @@ namespace Tests
                                 throw;
                             }
                         }));
+                        // a dialog the user's act didn't close fails the test instead of hanging it
+                        for (int wait = 0; wait < 100 && form.Visible; wait++)
+                            Thread.Sleep(50);
+                        if (form.Visible)
+                        {
+                            form.Invoke(new Action(form.Close));
+                            throw new TimeoutException(typeof(T).Name + " stayed open");
+                        }
                         return;
                     }
                     Thread.Sleep(50);
