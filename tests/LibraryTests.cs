@@ -70,6 +70,40 @@ namespace Tests
         }
 
         [Fact]
+        public void DialogsKeepTheirOwnTextsWithoutLanguageFile()
+        {
+            String file = Path.Combine(Path.GetDirectoryName(new Uri(typeof(Languages).Assembly.CodeBase).LocalPath), "English.xml");
+            FieldInfo loaded = typeof(Languages).GetField("languageDocument", BindingFlags.NonPublic | BindingFlags.Static);
+            File.Move(file, file + ".away");
+            loaded.SetValue(null, null);
+            try
+            {
+                Task user = Drive<MWPWebContactsChoise>(dialog =>
+                {
+                    Assert.Equal("Import Contacts", dialog.Text);
+                    Assert.Equal("Continue", dialog.button1.Text);
+                    dialog.button2.PerformClick();
+                });
+                Assert.Equal("000000", WebContacts.GetWebServiceChoise());
+                user.Wait();
+
+                user = Drive<MWPWebContactsAuth>(dialog =>
+                {
+                    Assert.Equal("Apple ID:", dialog.label2.Text);
+                    Assert.Equal("OK", dialog.button1.Text);
+                    dialog.button2.PerformClick();
+                });
+                Assert.Equal("", WebContacts.GetWebServiceToken("https://example.com/", 3));
+                user.Wait();
+            }
+            finally
+            {
+                File.Move(file + ".away", file);
+                loaded.SetValue(null, null);
+            }
+        }
+
+        [Fact]
         public void ICloudSignInGivesIdAndPassword()
         {
             Task user = Drive<MWPWebContactsAuth>(dialog =>
@@ -131,6 +165,26 @@ namespace Tests
             // a value that isn't encrypted is given back as it stands
             yahoooauth2.setLocalToken(email, "access_token:plain\r\n");
             Assert.Equal("plain", yahoooauth2.getLocalToken(email));
+
+            // a custom data folder with no user named in redirect.dat leaves the cache where it was
+            FieldInfo customFile = typeof(Languages).GetField("customUserDirectoryFile");
+            Object givenCustomFile = customFile.GetValue(null);
+            String cache = yahoooauth2.getCacheDirectory();
+            String custom = Path.Combine(TestFolder.Root, "custom");
+            File.WriteAllText(Path.Combine(TestFolder.Root, "custom.dat"), custom + "\n");
+            customFile.SetValue(null, Path.Combine(TestFolder.Root, "custom.dat"));
+            try
+            {
+                Assert.Equal(cache, yahoooauth2.getCacheDirectory());
+                // one that names a user puts it in that user's folder of the custom one
+                File.WriteAllText(Languages.currentUserDirectoryFile, "User1\n");
+                Assert.Equal(Path.Combine(custom, "User1", "cache") + Path.DirectorySeparatorChar, yahoooauth2.getCacheDirectory());
+            }
+            finally
+            {
+                customFile.SetValue(null, givenCustomFile);
+                File.Delete(Languages.currentUserDirectoryFile);
+            }
         }
 
         [Fact]
@@ -150,6 +204,9 @@ namespace Tests
             String idToken = Base64Url("{\"alg\":\"RS256\"}") + "." + Base64Url("{\"email\":\"Someone@Example.com\",\"sub\":\"1\"}") + "." + Base64Url("signature");
             Assert.True(yahoooauth2.IsTokenValid(idToken, "token", "someone@example.com"));
             Assert.False(yahoooauth2.IsTokenValid(idToken, "token", "other@example.com"));
+            // the payload of a name such as this one holds base64url's '_' and '-'
+            Assert.True(yahoooauth2.IsTokenValid(Base64Url("{\"alg\":\"RS256\"}") + "." + Base64Url("{\"email\":\"someone@example.com\",\"name\":\"Zo\u00eb>>\"}") + "." + Base64Url("signature"),
+                "token", "someone@example.com"));
             Assert.False(yahoooauth2.IsTokenValid(idToken, "", "someone@example.com"));
             Assert.False(yahoooauth2.IsTokenValid("e30.not-base64!.c2ln", "token", "someone@example.com"));
             Assert.False(yahoooauth2.IsTokenValid(idToken.Substring(0, idToken.LastIndexOf('.')), "token", "someone@example.com"));

@@ -16,7 +16,7 @@ namespace MWPHeaderParser
                 GoogleCheckbox, YahooCheckbox, iCloudCheckbox, OutlookCheckbox, MyEmailProgramCheckbox, TxtCsvCheckBox;
 
             MWPWebContactsChoise_Caption = label1 = button1 = button2 =
-                GoogleCheckbox = YahooCheckbox = iCloudCheckbox = OutlookCheckbox = MyEmailProgramCheckbox = TxtCsvCheckBox = "";
+                GoogleCheckbox = YahooCheckbox = iCloudCheckbox = OutlookCheckbox = MyEmailProgramCheckbox = TxtCsvCheckBox = null;
 
             if (Languages.loadLanguage())
             {
@@ -84,6 +84,7 @@ namespace MWPHeaderParser
             }
             else
                 ret = "000000";
+            dlt.Dispose();
             return ret;
         }
 
@@ -110,7 +111,7 @@ namespace MWPHeaderParser
                 string MWPWebContactsAuth_Caption, label1, label2, label3, label4,
                     button1, button2, Label1_YOAUTH, btn_YOK;
 
-                MWPWebContactsAuth_Caption = label1 = label2 = label3 = label4 = button1 = button2 = Label1_YOAUTH = btn_YOK = "";
+                MWPWebContactsAuth_Caption = label1 = label2 = label3 = label4 = button1 = button2 = Label1_YOAUTH = btn_YOK = null;
 
                 if (Languages.loadLanguage())
                 {
@@ -195,6 +196,8 @@ namespace MWPHeaderParser
                         }
                     }
                 }
+                dlt.Dispose();
+                dltY.Dispose();
             }
             catch (Exception err)
             {

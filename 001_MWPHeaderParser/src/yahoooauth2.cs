@@ -53,10 +53,10 @@ namespace MWPHeaderParser
                         }
                         customuserdirectory += currentuserdirectory;
                         ret = customuserdirectory;
+                        if (ret.Length > 0 && ret[ret.Length - 1] != Path.DirectorySeparatorChar) ret += Path.DirectorySeparatorChar;
+                        ret = ret + "cache" + Path.DirectorySeparatorChar;
                     }
                 }
-                if (ret.Length > 0 && ret[ret.Length - 1] != '\\') ret += "\\";
-                ret = ret + "cache" + Path.DirectorySeparatorChar;
             }
             return ret;
         }
@@ -304,7 +304,8 @@ namespace MWPHeaderParser
                 {
                     for (int i = 0; i < 3; i++)
                     {
-                        string b64chunk = b64chunks[i];
+                        // the parts are base64url: turn them into standard Base64 before decoding
+                        string b64chunk = b64chunks[i].Replace('-', '+').Replace('_', '/');
                         if (b64chunk.Length > 0)
                         {
                             if (((b64chunk.Length % 4) != 0))

@@ -373,6 +373,7 @@ namespace ContactImporter
                 string[] sPathArr = sPathCollection.Split('\n');
                 foreach (string sPathRaw in sPathArr)
                 {
+                    Instance instance = null;
                     try
                     {
                         // GetTempFileName creates an empty file on disk. The finally block deletes
@@ -407,7 +408,7 @@ namespace ContactImporter
                                     sPreDB = TempFilename;
                                 }
 
-                                Instance instance = new Instance(sPreDB);
+                                instance = new Instance(sPreDB);
                                 // Recovery is turned on, with circular logs kept in the temp
                                 // folder, so log files do not pile up. All of them are removed by
                                 // WLM_CleanUp.
@@ -647,6 +648,7 @@ namespace ContactImporter
                                             stuff = stuff.TrimEnd(',');
                                             outputbuffer.AppendLine(stuff);
                                         }
+                                        someTable.Close();
                                     }
                                     // The database is closed and detached, and the session ended,
                                     // before the instance closes. WLM_CleanUp can then delete the
@@ -655,9 +657,6 @@ namespace ContactImporter
                                     Api.JetDetachDatabase(session, sPreDB);
                                     session.End();
                                 }
-
-                                // Closing esent instance
-                                instance.Close();
 
                                 int count = -1;
                                 // This drops the blank lines and counts the rest. A database with
@@ -676,6 +675,9 @@ namespace ContactImporter
                     }
                     finally
                     {
+                        // Closing esent instance, also when attaching or reading the copy failed
+                        if (instance != null)
+                            instance.Close();
                         // This runs after every folder, whether or not it succeeded, so the temp
                         // file and log folder never carry over to the next database.
                         WLM_CleanUp(TempFilename, TempLogDir);

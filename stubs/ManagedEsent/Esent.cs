@@ -190,6 +190,11 @@ namespace Microsoft.Isam.Esent.Interop
             Data = Api.FindTable(session, dbid, name);
         }
 
+        // The records were read whole on attach: nothing is held open
+        public void Close()
+        {
+        }
+
         public static implicit operator JET_TABLEID(Table table)
         {
             return new JET_TABLEID { Table = table };
