@@ -94,13 +94,13 @@ namespace MWPHeaderParser
             {
                 string parambuf = (string)param;
                 string first_url = "";
-                string second_url = "";
+                string service_type = "";
                 int pos1 = -1;
                 pos1 = parambuf.IndexOf("|");
                 if ((pos1 >= 0) && (pos1 < parambuf.Length))
                 {
                     first_url = parambuf.Substring(0, pos1);
-                    second_url = parambuf.Substring(pos1 + 1, parambuf.Length - pos1 - 1);
+                    service_type = parambuf.Substring(pos1 + 1, parambuf.Length - pos1 - 1);
                 }
                 else
                     return;
@@ -154,13 +154,13 @@ namespace MWPHeaderParser
                 if (button2 != null)
                     dlt.button2.Text = button2;
 
-                if (second_url == "0")
+                if (service_type == "0")
                     dlt.ServiceType = 0; // Google
-                if (second_url == "1")
+                if (service_type == "1")
                     dlt.ServiceType = 1; // MS Outlook/Live
-                if (second_url == "2")
+                if (service_type == "2")
                     dlt.ServiceType = 2; // Yahoo!
-                if (second_url == "3")
+                if (service_type == "3")
                     dlt.ServiceType = 3; // Apple iCloud
                 if (dlt.ServiceType == 3)
                 {
