@@ -70,8 +70,7 @@ namespace MWPHeaderParser
             CryptoStream cs = new CryptoStream(ms, alg.CreateDecryptor(), CryptoStreamMode.Write);
             cs.Write(cipherData, 0, cipherData.Length);
             cs.Close();
-            byte[] decryptedData = ms.ToArray();
-            return decryptedData;
+            return ms.ToArray();
         }
 
         public static string Decrypt(string text)
@@ -153,7 +152,7 @@ namespace MWPHeaderParser
             String token = "";
             try
             {
-                int access_token_index = -1;
+                int refresh_token_index = -1;
                 int eol_index = -1;
                 string cachedir = getCacheDirectory();
                 if (!File.Exists(cachedir + email + "_token"))
@@ -181,18 +180,18 @@ namespace MWPHeaderParser
                 }
                 if (tokenfilecontents != "")
                 {
-                    access_token_index = tokenfilecontents.IndexOf("refresh_token:",
+                    refresh_token_index = tokenfilecontents.IndexOf("refresh_token:",
                         StringComparison.OrdinalIgnoreCase);
-                    if ((access_token_index >= 0) && (access_token_index <= tokenfilecontents.Length))
+                    if ((refresh_token_index >= 0) && (refresh_token_index <= tokenfilecontents.Length))
                     {
-                        access_token_index = access_token_index + 14;
-                        eol_index = tokenfilecontents.IndexOf("\n", access_token_index);
+                        refresh_token_index = refresh_token_index + 14;
+                        eol_index = tokenfilecontents.IndexOf("\n", refresh_token_index);
                         if (eol_index == -1)
                             eol_index = tokenfilecontents.Length;
-                        if ((eol_index >= 0) && (eol_index > access_token_index)
+                        if ((eol_index >= 0) && (eol_index > refresh_token_index)
                             && (eol_index <= tokenfilecontents.Length))
                         {
-                            token = tokenfilecontents.Substring(access_token_index, eol_index - access_token_index).Trim();
+                            token = tokenfilecontents.Substring(refresh_token_index, eol_index - refresh_token_index).Trim();
                         }
                     }
                 }
@@ -206,12 +205,12 @@ namespace MWPHeaderParser
 
         public static string getLocalExpires(string email)
         {
-            string token = "";
+            string expires = "";
             try
             {
                 string cachedir = getCacheDirectory();
                 if (!File.Exists(cachedir + email + "_token")) {
-                    return token;
+                    return expires;
                 }
                 string tokenfilecontents = "";
 
@@ -237,7 +236,7 @@ namespace MWPHeaderParser
                 if (tokenfilecontents.IndexOf("\n") == -1)
                 {
                     setLocalToken(email, "");
-                    return token;
+                    return expires;
                 }
 
                 if (tokenfilecontents != "")
@@ -246,18 +245,18 @@ namespace MWPHeaderParser
                     {
                         if (!String.IsNullOrEmpty(tokenfilecontents))
                         {
-                            int access_token_index = tokenfilecontents.IndexOf("expires:", StringComparison.OrdinalIgnoreCase);
+                            int expires_index = tokenfilecontents.IndexOf("expires:", StringComparison.OrdinalIgnoreCase);
                             int eol_index = -1;
-                            if ((access_token_index >= 0) && (access_token_index <= tokenfilecontents.Length))
+                            if ((expires_index >= 0) && (expires_index <= tokenfilecontents.Length))
                             {
-                                access_token_index = access_token_index + 8;
-                                eol_index = tokenfilecontents.IndexOf("\n", access_token_index);
+                                expires_index = expires_index + 8;
+                                eol_index = tokenfilecontents.IndexOf("\n", expires_index);
                                 if (eol_index == -1)
                                     eol_index = tokenfilecontents.Length;
-                                if ((eol_index >= 0) && (eol_index > access_token_index)
+                                if ((eol_index >= 0) && (eol_index > expires_index)
                                         && (eol_index <= tokenfilecontents.Length))
-                                    token = tokenfilecontents.Substring(access_token_index, eol_index - access_token_index).Trim();
-                                LogLine("expires3: " + token);
+                                    expires = tokenfilecontents.Substring(expires_index, eol_index - expires_index).Trim();
+                                LogLine("expires3: " + expires);
                             }
                         }
                     }
@@ -271,7 +270,7 @@ namespace MWPHeaderParser
             {
                 LogLine("getlocalexpires: " + err.Message);
             }
-            return token;
+            return expires;
         }
 
         public static void setLocalToken(string email, string token)
@@ -396,14 +395,14 @@ namespace MWPHeaderParser
             {
                 if (!String.IsNullOrEmpty(decoded_id_token))
                 {
-                    JObject rss = JObject.Parse(decoded_id_token);
-                    if (rss.HasValues)
+                    JObject claims = JObject.Parse(decoded_id_token);
+                    if (claims.HasValues)
                     {
                         try
                         {
-                            JValue id = rss.GetValue("email") as JValue;
-                            if ((id.Value != null) && (id.Type == JTokenType.String))
-                                token_email = id.Value.ToString().Trim();
+                            JValue email_claim = claims.GetValue("email") as JValue;
+                            if ((email_claim.Value != null) && (email_claim.Type == JTokenType.String))
+                                token_email = email_claim.Value.ToString().Trim();
                         }
                         catch (Exception)
                         {
@@ -502,9 +501,7 @@ namespace MWPHeaderParser
 
         public static string GetUIToken(String accountName, String userEmail)
         {
-            String result = "";
-            result = GetUIOAuth2(accountName, userEmail);
-            return result;
+            return GetUIOAuth2(accountName, userEmail);
         }
 
         public String TimeToEpoch(DateTime time)
