@@ -123,10 +123,10 @@ namespace ContactImporter
                             // the check below. The base folder is then used with nothing appended.
                             currentUserDateDir = currentUserDateDir.Substring(lastIndex + 1);
 
-                            using (StreamWriter SQ = new StreamWriter(currentUserDirectoryFile))
+                            using (StreamWriter writer = new StreamWriter(currentUserDirectoryFile))
                             {
                                 if (!string.IsNullOrEmpty(currentUserDateDir))
-                                    SQ.WriteLine(currentUserDateDir.Trim());
+                                    writer.WriteLine(currentUserDateDir.Trim());
                             }
                         }
 
@@ -343,7 +343,7 @@ namespace ContactImporter
         private static void WLM_ImportFromWLMAB(StreamWriter writer)
         {
 
-            string sFindtables = null;
+            string sContactTable = null;
             string TempFilename = null;
             // The folder name is random, so each run gets its own ESENT log folder. It is created
             // lazily, once per database.
@@ -421,7 +421,7 @@ namespace ContactImporter
                                     JET_DBID dbid;
                                     Api.JetAttachDatabase(session, sPreDB, AttachDatabaseGrbit.None);
                                     Api.JetOpenDatabase(session, sPreDB, "", out dbid, OpenDatabaseGrbit.None);
-                                    sFindtables = null;
+                                    sContactTable = null;
                                     //list all available tables' names
                                     foreach (string nameTable in Api.GetTableNames(session, dbid))
                                     {
@@ -430,28 +430,27 @@ namespace ContactImporter
                                         // prefix are ignored.
                                         if (nameTable.StartsWith("SimpleContact-"))
                                         {
-                                            sFindtables = nameTable;
+                                            sContactTable = nameTable;
                                             break;
                                         }
                                     }
-                                    if (sFindtables != null)
+                                    if (sContactTable != null)
                                     {
-                                        var someTable = new Table(session, dbid,
-                                            sFindtables, OpenTableGrbit.ReadOnly);
+                                        var contactTable = new Table(session, dbid,
+                                            sContactTable, OpenTableGrbit.ReadOnly);
                                         // Sequential mode matches the single forward scan below.
                                         // The table is opened read-only.
-                                        Api.JetSetTableSequential(session, someTable, SetTableSequentialGrbit.None);
+                                        Api.JetSetTableSequential(session, contactTable, SetTableSequentialGrbit.None);
 
-                                        Api.MoveBeforeFirst(session, someTable);
-                                        string stuff = "";
+                                        Api.MoveBeforeFirst(session, contactTable);
+                                        string contactLine = "";
                                         string firstname = "";
                                         string lastname = "";
-                                        while (Api.TryMoveNext(session, someTable))
+                                        while (Api.TryMoveNext(session, contactTable))
                                         {
                                             //in every column of current table get Email attribute
                                             foreach (
-                                                var column in Api.GetTableColumns(session, dbid, sFindtables.ToString
-                                                    ()))
+                                                var column in Api.GetTableColumns(session, dbid, sContactTable))
                                             {
                                                 var columnid = column.Columnid;
                                                 // Only Text and LongText columns are considered.
@@ -472,7 +471,7 @@ namespace ContactImporter
                                                                 : Encoding.ASCII;
                                                             homeemail = string.Format("{0}",
                                                                 Api.RetrieveColumnAsString(session,
-                                                                    (JET_TABLEID)someTable, columnid,
+                                                                    contactTable, columnid,
                                                                     encoding));
                                                         }
                                                         catch
@@ -490,7 +489,7 @@ namespace ContactImporter
                                                                 : Encoding.ASCII;
                                                             otheremail = string.Format("{0}",
                                                                 Api.RetrieveColumnAsString(session,
-                                                                    (JET_TABLEID)someTable, columnid,
+                                                                    contactTable, columnid,
                                                                     encoding));
                                                         }
                                                         catch
@@ -508,7 +507,7 @@ namespace ContactImporter
                                                                 : Encoding.ASCII;
                                                             otherIM = string.Format("{0}",
                                                                 Api.RetrieveColumnAsString(session,
-                                                                    (JET_TABLEID)someTable, columnid,
+                                                                    contactTable, columnid,
                                                                     encoding));
                                                         }
                                                         catch
@@ -526,7 +525,7 @@ namespace ContactImporter
                                                                 : Encoding.ASCII;
                                                             unknown = string.Format("{0}",
                                                                 Api.RetrieveColumnAsString(session,
-                                                                    (JET_TABLEID)someTable, columnid,
+                                                                    contactTable, columnid,
                                                                     encoding));
                                                         }
                                                         catch
@@ -544,7 +543,7 @@ namespace ContactImporter
                                                                 : Encoding.ASCII;
                                                             unresolved = string.Format("{0}",
                                                                 Api.RetrieveColumnAsString(session,
-                                                                    (JET_TABLEID)someTable, columnid,
+                                                                    contactTable, columnid,
                                                                     encoding));
                                                         }
                                                         catch
@@ -562,7 +561,7 @@ namespace ContactImporter
                                                                 : Encoding.ASCII;
                                                             inviter = string.Format("{0}",
                                                                 Api.RetrieveColumnAsString(session,
-                                                                    (JET_TABLEID)someTable, columnid,
+                                                                    contactTable, columnid,
                                                                     encoding));
                                                         }
                                                         catch
@@ -580,7 +579,7 @@ namespace ContactImporter
                                                                 : Encoding.ASCII;
                                                             workemail = string.Format("{0}",
                                                                 Api.RetrieveColumnAsString(session,
-                                                                    (JET_TABLEID)someTable, columnid,
+                                                                    contactTable, columnid,
                                                                     encoding));
                                                         }
                                                         catch
@@ -598,7 +597,7 @@ namespace ContactImporter
                                                                 : Encoding.ASCII;
                                                             firstname = string.Format("{0}",
                                                                 Api.RetrieveColumnAsString(session,
-                                                                    (JET_TABLEID)someTable, columnid,
+                                                                    contactTable, columnid,
                                                                     encoding));
                                                         }
                                                         catch
@@ -616,7 +615,7 @@ namespace ContactImporter
                                                                 : Encoding.ASCII;
                                                             lastname = string.Format("{0}",
                                                                 Api.RetrieveColumnAsString(session,
-                                                                    (JET_TABLEID)someTable, columnid,
+                                                                    contactTable, columnid,
                                                                     encoding));
                                                         }
                                                         catch
@@ -627,28 +626,28 @@ namespace ContactImporter
                                                 }
                                             }
 
-                                            stuff = "";
-                                            stuff = firstname + " "  + lastname + ";";
+                                            contactLine = "";
+                                            contactLine = firstname + " "  + lastname + ";";
                                             if (homeemail != null && homeemail.Length > 0)
-                                                stuff = stuff + homeemail + ",";
+                                                contactLine = contactLine + homeemail + ",";
                                             if (otheremail != null && otheremail.Length > 0)
-                                                stuff = stuff + otheremail + ",";
+                                                contactLine = contactLine + otheremail + ",";
                                             if (otherIM != null && otherIM.Length > 0)
-                                                stuff = stuff + otherIM + ",";
+                                                contactLine = contactLine + otherIM + ",";
                                             if (unknown != null && unknown.Length > 0)
-                                                stuff = stuff + unknown + ",";
+                                                contactLine = contactLine + unknown + ",";
                                             if (unresolved != null && unresolved.Length > 0)
-                                                stuff = stuff + unresolved + ",";
+                                                contactLine = contactLine + unresolved + ",";
                                             if (inviter != null && inviter.Length > 0)
-                                                stuff = stuff + inviter + ",";
+                                                contactLine = contactLine + inviter + ",";
                                             if (workemail != null && workemail.Length > 0)
-                                                stuff = stuff + workemail + ",";
-                                            stuff = stuff.Trim();
+                                                contactLine = contactLine + workemail + ",";
+                                            contactLine = contactLine.Trim();
                                             //remove endline comma if exists
-                                            stuff = stuff.TrimEnd(',');
-                                            outputbuffer.AppendLine(stuff);
+                                            contactLine = contactLine.TrimEnd(',');
+                                            outputbuffer.AppendLine(contactLine);
                                         }
-                                        someTable.Close();
+                                        contactTable.Close();
                                     }
                                     // The database is closed and detached, and the session ended,
                                     // before the instance closes. WLM_CleanUp can then delete the
@@ -703,15 +702,14 @@ namespace ContactImporter
         {
             string AnsiEmailString = List.ToString();
             StringBuilder CheckedList = new StringBuilder();
-            // The separator is listed twice, which has the same effect as listing it once.
-            char[] charSeparators = new char[] { '\n', '\n' };
+            char[] charSeparators = new char[] { '\n' };
             Count = 0;
 
             foreach (var adr in AnsiEmailString.Split(charSeparators))
             {
-                if (adr.Trim().ToString() == "" || adr == "")
+                if (adr.Trim() == "" || adr == "")
                     continue;
-                CheckedList.AppendLine(adr.Trim().ToString());
+                CheckedList.AppendLine(adr.Trim());
                 Count += 1;
             }
 
